@@ -224,7 +224,7 @@ public class Controller : MonoBehaviour
         {
             camera_pos[i] = headx[i, headn - 1];
         }
-        GameObject orignobj = Instantiate(orig) as GameObject;
+        GameObject orignobj = origin = Instantiate(orig) as GameObject;
         orignobj.transform.localScale = new Vector2(headd, headd);
         orignobj.transform.position = new Vector3(camera_pos[0].x, camera_pos[0].y,0);
         SetCamera();

@@ -77,6 +77,17 @@ public class JobTests
     }
 
     [Fact]
+    public void ASecondImportReplacesTheFirstModelWhole()
+    {
+        Import();
+        typeof(UIScript).GetMethod("ParseFile", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(ui, new object[] { RunFile(Run) });
+        Assert.Equal(2, PlayerLoop.objects.Count(o => o.name == "head(Clone)"));
+        Assert.Equal(1, PlayerLoop.objects.Count(o => o.name == "tail(Clone)"));
+        Assert.Equal(1, PlayerLoop.objects.Count(o => o.name == "orig(Clone)"));
+    }
+
+    [Fact]
     public void GridIsDrawnGreyAfterTheCameraRenders()
     {
         ui = Player.BuildScene();

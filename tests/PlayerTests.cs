@@ -1,0 +1,49 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+/// <summary>Jobs that ask for a file, run through build/Player with typed input.</summary>
+public class PlayerTests
+{
+    private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+
+    /// <summary>Types the lines to build/Player, then checks that it ended with 0 and wrote no error.</summary>
+    private static string Type(params string[] lines)
+    {
+        string player = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../build/Player");
+        ProcessStartInfo start = new ProcessStartInfo(player)
+        {
+            UseShellExecute = false,
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true
+        };
+        using (Process process = Process.Start(start))
+        {
+            process.StandardInput.Write(string.Join("\n", lines) + "\n");
+            process.StandardInput.Close();
+            string output = process.StandardOutput.ReadToEnd();
+            Assert.Equal("", process.StandardError.ReadToEnd());
+            Assert.True(process.WaitForExit(60000));
+            Assert.Equal(0, process.ExitCode);
+            return output;
+        }
+    }
+
+    [Fact]
+    public void ImportAndCaptureAskForAFile()
+    {
+        string run = JobTests.RunFile(JobTests.Run);
+        string png = Path.Combine(dir, "shot.png");
+        string output = Type("Import", Path.Combine(dir, "missing.txt"), "Capture", "", "Import", run, "Start",
+            "Capture", Path.Combine(dir, "shot"), "Full");
+        Assert.Contains("Find not found", output);
+        Assert.Equal(new[] { png }, Directory.GetFiles(dir));
+        byte[] header = File.ReadAllBytes(png);
+        Assert.Equal("PNG", System.Text.Encoding.ASCII.GetString(header, 1, 3));
+        // Width and height, big-endian, in the IHDR chunk.
+        Assert.Equal(1920, header[18] << 8 | header[19]);
+        Assert.Equal(1080, header[22] << 8 | header[23]);
+    }
+}
