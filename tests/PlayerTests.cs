@@ -46,4 +46,22 @@ public class PlayerTests
         Assert.Equal(1920, header[18] << 8 | header[19]);
         Assert.Equal(1080, header[22] << 8 | header[23]);
     }
+
+    [Fact]
+    public void RecordMakesAVideoOfEveryStepAtOneOverDt()
+    {
+        Type("Import", JobTests.RunFile(JobTests.Run), "Record", Path.Combine(dir, "movie.mp4"));
+        Assert.Equal(new[] { Path.Combine(dir, "movie.mp4") }, Directory.GetFileSystemEntries(dir));
+        ProcessStartInfo probe = new ProcessStartInfo("ffprobe", "-v error -count_frames -select_streams v:0 " +
+            "-show_entries stream=nb_read_frames,r_frame_rate,width,height -of csv=p=0 " + Path.Combine(dir, "movie.mp4"))
+        {
+            UseShellExecute = false,
+            RedirectStandardOutput = true
+        };
+        using (Process process = Process.Start(probe))
+        {
+            // Three steps at dt 0.5: three frames at 2 per second.
+            Assert.Equal("1920,1080,2/1,3", process.StandardOutput.ReadToEnd().Trim());
+        }
+    }
 }
