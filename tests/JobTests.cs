@@ -30,11 +30,16 @@ public class JobTests
     }
 
     /// <summary>A new scene with its first frame done and a run loaded through UIScript.ParseFile.</summary>
-    private void Import(string text = Run)
+    private void Import()
     {
         ui = Player.BuildScene();
         controller = ui.controller;
         PlayerLoop.Frame(0);
+        ParseFile(Run);
+    }
+
+    private void ParseFile(string text)
+    {
         typeof(UIScript).GetMethod("ParseFile", BindingFlags.Instance | BindingFlags.NonPublic)
             .Invoke(ui, new object[] { RunFile(text) });
     }
@@ -80,8 +85,7 @@ public class JobTests
     public void ASecondImportReplacesTheFirstModelWhole()
     {
         Import();
-        typeof(UIScript).GetMethod("ParseFile", BindingFlags.Instance | BindingFlags.NonPublic)
-            .Invoke(ui, new object[] { RunFile(Run) });
+        ParseFile(Run);
         Assert.Equal(2, PlayerLoop.objects.Count(o => o.name == "head(Clone)"));
         Assert.Equal(1, PlayerLoop.objects.Count(o => o.name == "tail(Clone)"));
         Assert.Equal(1, PlayerLoop.objects.Count(o => o.name == "orig(Clone)"));
