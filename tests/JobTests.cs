@@ -49,6 +49,14 @@ public class JobTests
         return button.transform.GetChild(0).GetComponent<Text>().text;
     }
 
+    /// <summary>Clicks a toggling button and checks the label and colour it shows next.</summary>
+    private static void Toggle(Button button, string label, Color color)
+    {
+        button.onClick.Invoke();
+        Assert.Equal(label, Label(button));
+        Assert.Equal(color, button.targetGraphic.color);
+    }
+
     private static Color ColorOf(GameObject obj)
     {
         return obj.GetComponent<Renderer>().material.color;
@@ -110,9 +118,7 @@ public class JobTests
     public void StartPlaysStepsEveryDtAndLoopsThenPausesAndRunsOn()
     {
         Import();
-        ui.btnStart.onClick.Invoke();
-        Assert.Equal("Run", Label(ui.btnStart));
-        Assert.Equal(Color.green, ui.btnStart.targetGraphic.color);
+        Toggle(ui.btnStart, "Run", Color.green);
         PlayerLoop.Frame(0.1f);
         PlayerLoop.Frame(0.2f);
         Assert.Equal(new[] { 0f, 4f }, HeadXs());
@@ -123,15 +129,12 @@ public class JobTests
         PlayerLoop.Frame(1.6f);
         Assert.Equal(new[] { 0f, 4f }, HeadXs());
 
-        ui.btnStart.onClick.Invoke();
-        Assert.Equal("Pause", Label(ui.btnStart));
-        Assert.Equal(Color.red, ui.btnStart.targetGraphic.color);
+        Toggle(ui.btnStart, "Pause", Color.red);
         PlayerLoop.Frame(2.1f);
         PlayerLoop.Frame(2.6f);
         Assert.Equal(new[] { 0f, 4f }, HeadXs());
 
-        ui.btnStart.onClick.Invoke();
-        Assert.Equal("Run", Label(ui.btnStart));
+        Toggle(ui.btnStart, "Run", Color.green);
         PlayerLoop.Frame(2.7f);
         Assert.Equal(new[] { 2f, 4f }, HeadXs());
     }
@@ -162,13 +165,11 @@ public class JobTests
         PlayerLoop.Frame(0.6f);
         Assert.Equal(new Vector3(4, 0, -10), CameraPosition);
 
-        ui.btnFree.onClick.Invoke();
-        Assert.Equal("Fixed", Label(ui.btnFree));
+        Toggle(ui.btnFree, "Fixed", Color.red);
         PlayerLoop.Frame(1.1f);
         Assert.Equal(new Vector3(4, 1, -10), CameraPosition);
 
-        ui.btnFree.onClick.Invoke();
-        Assert.Equal("Free", Label(ui.btnFree));
+        Toggle(ui.btnFree, "Free", Color.green);
         PlayerLoop.Frame(1.6f);
         Assert.Equal(new Vector3(4, 0, -10), CameraPosition);
     }
@@ -180,14 +181,10 @@ public class JobTests
         Assert.Equal(1920, Screen.width);
         Assert.False(Screen.fullScreen);
         PlayerLoop.Frame(0);
-        ui.btnFull.onClick.Invoke();
+        Toggle(ui.btnFull, "Quit Full", Color.red);
         Assert.True(Screen.fullScreen);
-        Assert.Equal("Quit Full", Label(ui.btnFull));
-        Assert.Equal(Color.red, ui.btnFull.targetGraphic.color);
-        ui.btnFull.onClick.Invoke();
+        Toggle(ui.btnFull, "Full", Color.green);
         Assert.False(Screen.fullScreen);
-        Assert.Equal("Full", Label(ui.btnFull));
-        Assert.Equal(Color.green, ui.btnFull.targetGraphic.color);
     }
 
     [Fact]
@@ -214,17 +211,13 @@ public class JobTests
     public void ColorOffShowsPrefabColoursAndOnShowsSpeedAgain()
     {
         Import();
-        ui.btnColor.onClick.Invoke();
-        Assert.Equal("No color", Label(ui.btnColor));
-        Assert.Equal(Color.red, ui.btnColor.targetGraphic.color);
+        Toggle(ui.btnColor, "No color", Color.red);
         ui.btnStart.onClick.Invoke();
         PlayerLoop.Frame(0.1f);
         Assert.Equal(new Color(1, 1, 1), ColorOf(controller.heads[0]));
         Assert.Equal(new Color(1, 1, 1), ColorOf(controller.tails[0]));
 
-        ui.btnColor.onClick.Invoke();
-        Assert.Equal("Color", Label(ui.btnColor));
-        Assert.Equal(Color.green, ui.btnColor.targetGraphic.color);
+        Toggle(ui.btnColor, "Color", Color.green);
         PlayerLoop.Frame(0.6f);
         Assert.Equal(Math.Pow(0.5, 10), ColorOf(controller.heads[0]).r, 5);
         Assert.Equal(0f, ColorOf(controller.tails[0]).g, 5);
