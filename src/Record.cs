@@ -7,6 +7,7 @@ using UnityEngine;
 using System.Diagnostics;
 using System;
 using System.Globalization;
+using System.Text;
 
 /// <summary>
 /// 录制动画
@@ -89,8 +90,8 @@ public class Record : MonoBehaviour
                 controller.SetTime(i);
                 TakeHiResShot(pngPath);//截图
             }
-            FFmpeg(dir, pngDir, pre);
-            Deldir(pngDir);
+            if (FFmpeg(dir, pngDir, pre))
+                Deldir(pngDir);
             yield return true;
         }
     }
@@ -116,7 +117,8 @@ public class Record : MonoBehaviour
 
 
     // 调用FFmpeg容器，将图片序列合并
-    private void FFmpeg(string dir, string pngdir, string pre)
+    // False, with FFmpeg's errors logged, when it fails: the caller then keeps the frames.
+    private bool FFmpeg(string dir, string pngdir, string pre)
     {
         string dire = dir.Replace("\\", "/");
         string pngdire = pngdir.Replace("\\", "/");
@@ -147,14 +149,19 @@ public class Record : MonoBehaviour
         proc.StartInfo.CreateNoWindow = false; //显示程序窗口
         proc.StartInfo.ErrorDialog = true; //当启动进程失败后，交予windows系统处理
         //输出错误
+        StringBuilder errors = new StringBuilder();
         proc.ErrorDataReceived += new DataReceivedEventHandler((sender, e) =>
         {
+            errors.AppendLine(e.Data);
         });
         //输出信息
         proc.OutputDataReceived += new DataReceivedEventHandler((sender, e) =>
         {
         });
         proc.Start();//启动程序
+        // Nothing is typed to FFmpeg: at the end of its input it answers no to any question, such
+        // as whether to overwrite an existing video, instead of waiting for ever.
+        proc.StandardInput.Close();
 
         // Both output streams are read asynchronously so a full pipe cannot stall FFmpeg before
         // WaitForExit.
@@ -162,7 +169,11 @@ public class Record : MonoBehaviour
         proc.BeginOutputReadLine(); //开始异步读取
 
         proc.WaitForExit();//阻塞等待进程结束
+        bool done = proc.ExitCode == 0;
+        if (!done)
+            UnityEngine.Debug.Log("FFmpeg failed with exit code " + proc.ExitCode + ":\n" + errors);
         proc.Close();//关闭进程
+        return done;
 
     }
 
@@ -179,7 +190,7 @@ public class Record : MonoBehaviour
             SaveFileDlg ofn = new SaveFileDlg();
 
             ofn.structSize = Marshal.SizeOf(ofn);//得到结构体大小
-            ofn.filter = "*.mp4";//过滤器(可处理多条规则)
+            ofn.filter = "MP4 (*.mp4)\0*.mp4\0";//过滤器(可处理多条规则)
             ofn.file = new string(new char[256]);//设置要保存文件的路径
             ofn.maxFile = ofn.file.Length;//设置要保存文件的路径长度
             ofn.fileTitle = new string(new char[64]);//设置最大文件
@@ -190,7 +201,7 @@ public class Record : MonoBehaviour
             //注意 一下项目不一定要全选 但是0x00000008项不要缺少
             ofn.templateName = "video.mp4";//显示要保存文件的名称
 
-            ofn.flags = 0x00080000 | 0x00001000 | 0x00000800 | 0x00000200 | 0x00000008;//OFN_EXPLORER|OFN_FILEMUSTEXIST|OFN_PATHMUSTEXIST| OFN_ALLOWMULTISELECT|OFN_NOCHANGEDIR
+            ofn.flags = 0x00080000 | 0x00000800 | 0x00000008;//OFN_EXPLORER|OFN_PATHMUSTEXIST|OFN_NOCHANGEDIR
             bool sel = SaveFileDialog.GetSaveFileName(ofn); //调用保存文件对话框。 如果用户选择一个文件，GetSaveFileName将返回true并且返回指定的文件名
             if (sel)
             {

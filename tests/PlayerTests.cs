@@ -23,9 +23,9 @@ public class PlayerTests
         {
             process.StandardInput.Write(string.Join("\n", lines) + "\n");
             process.StandardInput.Close();
+            Assert.True(process.WaitForExit(60000));
             string output = process.StandardOutput.ReadToEnd();
             Assert.Equal("", process.StandardError.ReadToEnd());
-            Assert.True(process.WaitForExit(60000));
             Assert.Equal(0, process.ExitCode);
             return output;
         }
@@ -48,9 +48,10 @@ public class PlayerTests
     }
 
     [Fact]
-    public void RecordMakesAVideoOfEveryStepAtOneOverDt()
+    public void RecordMakesAVideoOfEveryStepAtOneOverDtAndKeepsTheFramesWhenFFmpegFails()
     {
-        Type("Import", JobTests.RunFile(JobTests.Run), "Record", Path.Combine(dir, "movie.mp4"));
+        string run = JobTests.RunFile(JobTests.Run);
+        Type("Import", run, "Record", Path.Combine(dir, "movie.mp4"));
         Assert.Equal(new[] { Path.Combine(dir, "movie.mp4") }, Directory.GetFileSystemEntries(dir));
         ProcessStartInfo probe = new ProcessStartInfo("ffprobe", "-v error -count_frames -select_streams v:0 " +
             "-show_entries stream=nb_read_frames,r_frame_rate,width,height -of csv=p=0 " + Path.Combine(dir, "movie.mp4"))
@@ -63,5 +64,10 @@ public class PlayerTests
             // Three steps at dt 0.5: three frames at 2 per second.
             Assert.Equal("1920,1080,2/1,3", process.StandardOutput.ReadToEnd().Trim());
         }
+
+        // Saved as movie.avi, the video is still movie.mp4, which FFmpeg will not overwrite.
+        string output = Type("Import", run, "Record", Path.Combine(dir, "movie.avi"));
+        Assert.Contains("FFmpeg failed with exit code", output);
+        Assert.Equal(3, Directory.GetFiles(Path.Combine(dir, "images_movie")).Length);
     }
 }
