@@ -149,7 +149,7 @@ public class UIScript : MonoBehaviour
         // The native dialog reads structSize to tell which struct layout it was given, so it is
         // set before the call.
         ofd.structSize = Marshal.SizeOf(ofd);
-        ofd.filter = "*.png";
+        ofd.filter = "PNG (*.png)\0*.png\0";
         // These buffers are where the native call writes the chosen path and title. Their lengths,
         // passed in maxFile and maxFileTitle, cap how many characters can come back: 256 for the
         // path and 64 for the title.
@@ -161,8 +161,8 @@ public class UIScript : MonoBehaviour
         ofd.title = "保存文件";
         ofd.defExt = "png";
         ofd.templateName = "image.png";
-        // Same flag set as the open dialog in OnImport.
-        ofd.flags = 0x00080000 | 0x00001000 | 0x00000800 | 0x00000200 | 0x00000008;
+        // The open dialog's flags less OFN_FILEMUSTEXIST, so that a new name can be saved.
+        ofd.flags = 0x00080000 | 0x00000800 | 0x00000008;
         // A false result means the user cancelled or the dialog failed, and nothing is saved in
         // that case.
         if (Common.SaveFileDialog.GetSaveFileName(ofd))
@@ -213,7 +213,7 @@ public class UIScript : MonoBehaviour
         ofd.fileTitle = new string(new char[64]);
         ofd.maxFileTitle = ofd.fileTitle.Length;
         ofd.initialDir = UnityEngine.Application.dataPath;    // 默认路径
-        ofd.flags = 0x00080000 | 0x00001000 | 0x00000800 | 0x00000200 | 0x00000008; // OFN_EXPLORER|OFN_FILEMUSTEXIST|OFN_PATHMUSTEXIST| OFN_ALLOWMULTISELECT|OFN_NOCHANGEDIR
+        ofd.flags = 0x00080000 | 0x00001000 | 0x00000800 | 0x00000008; // OFN_EXPLORER|OFN_FILEMUSTEXIST|OFN_PATHMUSTEXIST|OFN_NOCHANGEDIR
         if (Common.OpenFileDialog.GetOpenFileName(ofd))
         {
             string filepath = ofd.file;
