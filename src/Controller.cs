@@ -166,8 +166,8 @@ public class Controller : MonoBehaviour
             {
                 // Heads fade their red channel as speed rises: (1 - v/hmax)^10, so v = hmax gives
                 // 0 and v = 0.5*hmax gives about 0.001. If every head stands still, hmax stays 0
-                // and the division yields NaN.
-                headc[j, i] =new Color((float)Math.Pow(1- headf[j, i]/ hmax,10),1,1,1) ;
+                // and every head keeps a red channel of 1.
+                headc[j, i] =new Color((float)Math.Pow(1- (hmax > 0 ? headf[j, i]/ hmax : 0),10),1,1,1) ;
             }
         }
         for (int i = 0; i < tailn; i++)
@@ -188,7 +188,7 @@ public class Controller : MonoBehaviour
             for (int j = 0; j < nt; j++)
             {
                 // Tails use the same curve on the green channel, scaled by their own maximum tmax.
-                tailc[j, i] = new Color(1, (float)Math.Pow(1 - tailf[j, i] / tmax, 10), 1,1);
+                tailc[j, i] = new Color(1, (float)Math.Pow(1 - (tmax > 0 ? tailf[j, i] / tmax : 0), 10), 1,1);
             }
         }
 
@@ -273,10 +273,7 @@ public class Controller : MonoBehaviour
         nt = ntRecv;
     }
 
-    /// <summary>
-    /// The parameter is a value copy, so assigning to it has no effect outside this method.
-    /// </summary>
-    public void GetParam(int ntSend)
+    public void GetParam(out int ntSend)
     {
         ntSend = nt;
     }
@@ -404,19 +401,21 @@ public class Controller : MonoBehaviour
 
         // Following is turned off by default, so playback starts with the camera fixed.
         Free(1);
-        camera.rect = new Rect(camera_pos[0].x, camera_pos[0].y, cameraWidth, cameraHeight);
-        camera.orthographicSize = cameraHeight;
+        // The viewport is in screen fractions: the whole screen. The orthographic size is half
+        // the view's height.
+        camera.rect = new Rect(0, 0, 1, 1);
+        camera.orthographicSize = cameraHeight / 2;
         camera.transform.position = new Vector3(camera_pos[0].x, camera_pos[0].y, -10);
         for (int i = 0; i < nt; i++)
         {
             // Grid corners are the view rectangle around each camera position, with DisplayScale
-            // applied to both centre and half-size.
-            grid1[i].x = (camera_pos[i].x - (cameraWidth / 2.0f)) * DisplayScale;
-            grid1[i].y = (camera_pos[i].y - (cameraHeight / 2.0f)) * DisplayScale;
+            // applied to the half-size.
+            grid1[i].x = camera_pos[i].x - (cameraWidth / 2.0f) * DisplayScale;
+            grid1[i].y = camera_pos[i].y - (cameraHeight / 2.0f) * DisplayScale;
             grid1[i].z = 0 ;
 
-            grid2[i].x = (camera_pos[i].x + (cameraWidth / 2.0f)) * DisplayScale;
-            grid2[i].y = (camera_pos[i].y + (cameraHeight / 2.0f)) * DisplayScale;
+            grid2[i].x = camera_pos[i].x + (cameraWidth / 2.0f) * DisplayScale;
+            grid2[i].y = camera_pos[i].y + (cameraHeight / 2.0f) * DisplayScale;
             grid2[i].z = 0 ;
 
             origx[i].x = camera_pos[i].x;

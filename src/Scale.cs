@@ -9,10 +9,9 @@ public class Scale : MonoBehaviour
     {
         if (Input.GetAxis("Mouse ScrollWheel") != 0)
         {
-            // The clamp runs before the scroll step, so one step can take the size past the limits
-            // until the next scroll.
-            Camera.main.orthographicSize = Mathf.Clamp(Camera.main.orthographicSize,minmum,maximum);
+            // The clamp runs after the scroll step, so the size stays within the limits.
             Camera.main.orthographicSize = Camera.main.orthographicSize - Input.GetAxis("Mouse ScrollWheel") * ChangeSpeed ;
+            Camera.main.orthographicSize = Mathf.Clamp(Camera.main.orthographicSize,minmum,maximum);
         }
     }
 }

@@ -83,8 +83,10 @@ public class JobTests
         Assert.Equal(Math.Pow(0.5, 10), ColorOf(controller.heads[1]).r, 5);
         Assert.Equal(1f, ColorOf(controller.heads[1]).g);
         Assert.Equal(Math.Pow(0.5, 10), ColorOf(controller.tails[0]).g, 5);
-        // The spread is 4 by 5, narrower than 16:9, so the height is fitted: 5 x 1.5.
-        Assert.Equal(7.5f, Camera.main.orthographicSize, 4);
+        // The spread is 4 by 5, narrower than 16:9, so the height is fitted: 5 x 1.5, on the
+        // whole screen. The orthographic size is half the height.
+        Assert.Equal(3.75f, Camera.main.orthographicSize, 4);
+        Assert.Equal(new Rect(0, 0, 1, 1), Camera.main.rect);
         Assert.Equal(new Vector3(4, 0, -10), CameraPosition);
         Assert.Equal(0.5f, controller.dt);
     }
@@ -224,21 +226,21 @@ public class JobTests
     }
 
     [Fact]
-    public void ScrollClampsTheSizeThenZooms()
+    public void ScrollZoomsThenClampsTheSize()
     {
         Player.BuildScene();
-        Input.SetAxis("Mouse ScrollWheel", 0.5f);
+        Input.SetAxis("Mouse ScrollWheel", 0.2f);
         PlayerLoop.Frame(0);
-        Assert.Equal(0f, Camera.main.orthographicSize, 5);
+        Assert.Equal(3f, Camera.main.orthographicSize, 5);
         PlayerLoop.Frame(0.1f);
-        Assert.Equal(0f, Camera.main.orthographicSize, 5);
+        Assert.Equal(3f, Camera.main.orthographicSize, 5);
         Input.SetAxis("Mouse ScrollWheel", 0.5f);
         PlayerLoop.Frame(0.2f);
-        Assert.Equal(0.1f - 5f, Camera.main.orthographicSize, 5);
-        Camera.main.orthographicSize = 300;
+        Assert.Equal(0.1f, Camera.main.orthographicSize, 5);
+        Camera.main.orthographicSize = 95;
         Input.SetAxis("Mouse ScrollWheel", -1f);
         PlayerLoop.Frame(0.3f);
-        Assert.Equal(110f, Camera.main.orthographicSize, 5);
+        Assert.Equal(100f, Camera.main.orthographicSize, 5);
     }
 
     [Fact]
