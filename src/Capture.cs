@@ -36,5 +36,6 @@ public class Capture : MonoBehaviour {
         // coroutine resumes.
         byte[] bytes = screenShot.EncodeToPNG();
         System.IO.File.WriteAllBytes(filePath, bytes);
+        Destroy(screenShot);
     }
 }

@@ -84,8 +84,8 @@ public class DrawGrid : MonoBehaviour
             return;
         }
 
-        GL.Begin(GL.LINES);
         material.SetPass(0);
+        GL.Begin(GL.LINES);
 
         for (int i = 0; i < pointsRow1.Length; i++)
         {
