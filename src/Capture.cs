@@ -4,15 +4,15 @@ using UnityEngine;
 public class Capture : MonoBehaviour {
  
     [ContextMenu("Start ScreenShoot")]
-    public void StartScreenShoot(string filePath)
+    public void StartScreenShot(string filePath)
     {
-        StartCoroutine(ScreenShoot(filePath));
+        StartCoroutine(ScreenShot(filePath));
     }
     /// <summary>
     /// Waits for end of frame so every camera has finished its frame before the screen is captured
     /// into the texture.
     /// </summary>
-    private IEnumerator ScreenShoot(string filePath)
+    private IEnumerator ScreenShot(string filePath)
     {
         yield return new WaitForEndOfFrame();
         RenderTexture rt = new RenderTexture(Screen.width, Screen.height, 24);

@@ -60,15 +60,15 @@ public class Controller : MonoBehaviour
         string exeFullPath = Process.GetCurrentProcess().MainModule.FileName;//获取应用程序的完全限定路径,包括可执行文件的名称
         flog = Path.GetDirectoryName(exeFullPath) + "\\"+"log.txt";
     }
-    public void RunDynmics()
+    public void RunDynamics()
     {
         InvokeRepeating("UpdatePos", 0.0f, dt);
     }
-    public void StopDynmics()
+    public void StopDynamics()
     {
         CancelInvoke("UpdatePos");
     }
-    public void RestartDynmics()
+    public void RestartDynamics()
     {
         CancelInvoke("UpdatePos");
         InvokeRepeating("UpdatePos", 0.0f, dt);
@@ -312,7 +312,7 @@ public class Controller : MonoBehaviour
     public void SetCamera()
     {
         float minx = 1000000, miny = 1000000, maxx = -1000000, maxy = -1000000; ;
-        float tempx = -1, tempy = -1;
+        float spreadx = -1, spready = -1;
         for (int i = 0; i < nt; i++)
         {
             minx = 1000000; 
@@ -357,17 +357,17 @@ public class Controller : MonoBehaviour
                     maxy = tailx[i, j].y;
                 }
             }
-            if (tempx < (maxx - minx))
+            if (spreadx < (maxx - minx))
             {
-                tempx = maxx - minx;
+                spreadx = maxx - minx;
             }
-            if (tempy < (maxy - miny))
+            if (spready < (maxy - miny))
             {
-                tempy = maxy - miny;
+                spready = maxy - miny;
             }
 
         }
-        spriteSize = new Vector2(tempx, tempy);
+        spriteSize = new Vector2(spreadx, spready);
         float ratio = (spriteSize.x / spriteSize.y);
         var camera = camera_obj.GetComponent<Camera>();
 
@@ -445,8 +445,8 @@ public class Controller : MonoBehaviour
     {
         mt = 0;
         dt = dt0;
-        StopDynmics();
-        RunDynmics();
+        StopDynamics();
+        RunDynamics();
     }
 
     public void SetTime(int mt1)
@@ -461,7 +461,7 @@ public class Controller : MonoBehaviour
         if (dt > 0.02f)
         {
             dt -= 0.01f;
-            RestartDynmics();
+            RestartDynamics();
         }
 
     }
@@ -470,7 +470,7 @@ public class Controller : MonoBehaviour
         if (dt < 20f)
         {
             dt += 0.01f;
-            RestartDynmics();
+            RestartDynamics();
         }
     }
 }

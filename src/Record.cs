@@ -71,7 +71,7 @@ public class Record : MonoBehaviour
     /// Renders every step as a numbered PNG synchronously, so the frame files start at 0 and count
     /// upward.
     /// </summary>
-    private IEnumerator MutiAniamtion()
+    private IEnumerator RecordAnimation()
     {
         nt = controller.nt;
 
@@ -129,7 +129,7 @@ public class Record : MonoBehaviour
         param += " -r " + nf.ToString(CultureInfo.InvariantCulture);//帧率
         param += " -f image2";//图像格式
         param += " -s 1920x1080";//大小
-        // The pattern _%d matches the unpadded frame numbers written by MutiAniamtion.
+        // The pattern _%d matches the unpadded frame numbers written by RecordAnimation.
         param += " -i \"" + pngdire + "/" + pre + "_%d.png\"";
         param += " -vcodec libx264";//H264编码
         param += " -crf 25 ";
@@ -208,7 +208,7 @@ public class Record : MonoBehaviour
                 filePath = ofn.file;//选择的文件路径;
                 if (File.Exists(filePath))
                     File.Delete(filePath);
-                StartCoroutine(MutiAniamtion());
+                StartCoroutine(RecordAnimation());
             }
             // Reset whatever the dialog returns, so one init call opens the dialog only once.
             key = 0;

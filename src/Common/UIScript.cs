@@ -79,17 +79,17 @@ public class UIScript : MonoBehaviour
     {
         // The label text doubles as the play state: "Start" and "Pause" mean stopped, so a click
         // runs the playback; any other label means running, so a click pauses it.
-        Text ttext = btnStart.transform.GetChild(0).GetComponent<Text>();
-        if (ttext.text == "Start" || ttext.text == "Pause")
+        Text label = btnStart.transform.GetChild(0).GetComponent<Text>();
+        if (label.text == "Start" || label.text == "Pause")
         {
-            controller.RunDynmics();
-            ttext.text = "Run";
+            controller.RunDynamics();
+            label.text = "Run";
             btnStart.targetGraphic.color = Color.green;
         }
         else
         {
-            controller.StopDynmics();
-            ttext.text = "Pause";
+            controller.StopDynamics();
+            label.text = "Pause";
             btnStart.targetGraphic.color = Color.red;
         }
 
@@ -97,16 +97,16 @@ public class UIScript : MonoBehaviour
 
     void OnFull()
     {
-        Text ttext = btnFull.transform.GetChild(0).GetComponent<Text>();
-        if (ttext.text == "Full" || Input.GetKey(KeyCode.Escape))
+        Text label = btnFull.transform.GetChild(0).GetComponent<Text>();
+        if (label.text == "Full" || Input.GetKey(KeyCode.Escape))
         {
-            ttext.text = "Quit Full";
+            label.text = "Quit Full";
             Screen.fullScreen = true;
             btnFull.targetGraphic.color = Color.red;
         }
-        else if (ttext.text == "Quit Full" || Input.GetKey(KeyCode.A))
+        else if (label.text == "Quit Full" || Input.GetKey(KeyCode.A))
         {
-            ttext.text = "Full";
+            label.text = "Full";
             Screen.fullScreen = false;
             btnFull.targetGraphic.color = Color.green;
         }
@@ -118,16 +118,16 @@ public class UIScript : MonoBehaviour
     /// </summary>
     void OnFree()
     {
-        Text ttext = btnFree.transform.GetChild(0).GetComponent<Text>();
-        if (ttext.text == "Free")
+        Text label = btnFree.transform.GetChild(0).GetComponent<Text>();
+        if (label.text == "Free")
         {
-            ttext.text = "Fixed";
+            label.text = "Fixed";
             controller.Free(0);    // 固定相机
             btnFree.targetGraphic.color = Color.red;
         }
-        else if (ttext.text == "Fixed")
+        else if (label.text == "Fixed")
         {
-            ttext.text = "Free";
+            label.text = "Free";
             controller.Free(1);    // 自由相机
             btnFree.targetGraphic.color = Color.green;
         }
@@ -168,7 +168,7 @@ public class UIScript : MonoBehaviour
         if (Common.SaveFileDialog.GetSaveFileName(ofd))
         {
             string filepath = ofd.file;
-            capture.StartScreenShoot(filepath);
+            capture.StartScreenShot(filepath);
         }
     }
 
@@ -184,16 +184,16 @@ public class UIScript : MonoBehaviour
     /// </summary>
     void OnColor()
     {
-        Text ttext = btnColor.transform.GetChild(0).GetComponent<Text>();
-        if (ttext.text == "Color")
+        Text label = btnColor.transform.GetChild(0).GetComponent<Text>();
+        if (label.text == "Color")
         {
-            ttext.text = "No color";
+            label.text = "No color";
             controller.Color(0);    // 取消渲染
             btnColor.targetGraphic.color = Color.red;
         }
-        else if (ttext.text == "No color")
+        else if (label.text == "No color")
         {
-            ttext.text = "Color";
+            label.text = "Color";
             controller.Color(1);    // 进行渲染
             btnColor.targetGraphic.color = Color.green;
         }
@@ -236,7 +236,7 @@ public class UIScript : MonoBehaviour
         }
 
         // 解析文件格式
-        controller.StopDynmics();    // 关闭计算线程
+        controller.StopDynamics();    // 关闭计算线程
         controller.Destroy();    // 清空模型
         FileStream fs = new FileStream(filepath, FileMode.Open);
         StreamReader sr = new StreamReader(fs);
