@@ -202,8 +202,7 @@ public class Record : MonoBehaviour
             ofn.templateName = "video.mp4";//显示要保存文件的名称
 
             ofn.flags = 0x00080000 | 0x00000800 | 0x00000008;//OFN_EXPLORER|OFN_PATHMUSTEXIST|OFN_NOCHANGEDIR
-            bool sel = SaveFileDialog.GetSaveFileName(ofn); //调用保存文件对话框。 如果用户选择一个文件，GetSaveFileName将返回true并且返回指定的文件名
-            if (sel)
+            if (SaveFileDialog.GetSaveFileName(ofn)) //调用保存文件对话框。 如果用户选择一个文件，GetSaveFileName将返回true并且返回指定的文件名
             {
                 filePath = ofn.file;//选择的文件路径;
                 if (File.Exists(filePath))

@@ -167,8 +167,7 @@ public class UIScript : MonoBehaviour
         // that case.
         if (Common.SaveFileDialog.GetSaveFileName(ofd))
         {
-            string filepath = ofd.file;
-            capture.StartScreenShot(filepath);
+            capture.StartScreenShot(ofd.file);
         }
     }
 
@@ -216,8 +215,7 @@ public class UIScript : MonoBehaviour
         ofd.flags = 0x00080000 | 0x00001000 | 0x00000800 | 0x00000008; // OFN_EXPLORER|OFN_FILEMUSTEXIST|OFN_PATHMUSTEXIST|OFN_NOCHANGEDIR
         if (Common.OpenFileDialog.GetOpenFileName(ofd))
         {
-            string filepath = ofd.file;
-            ParseFile(filepath);
+            ParseFile(ofd.file);
         }
     }
 

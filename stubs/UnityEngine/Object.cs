@@ -51,8 +51,6 @@ namespace UnityEngine
 
         public Transform transform => (Transform)components[0];
 
-        public GameObject gameObject => this;
-
         public T AddComponent<T>() where T : Component, new()
         {
             T component = new T { gameObject = this };
