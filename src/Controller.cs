@@ -195,7 +195,7 @@ public class Controller : MonoBehaviour
         heads = new List<GameObject>();
         for (int i = 0; i < headn; i++)
         {
-            heads.Add(Instantiate(head) as GameObject);
+            heads.Add(Instantiate(head));
             heads[i].transform.localScale = new Vector2(headd, headd);
             heads[i].transform.position = headx[0, i];
             // The prefab colour is stored before any tinting so that turning colour off restores
@@ -209,7 +209,7 @@ public class Controller : MonoBehaviour
         tails = new List<GameObject>();
         for (int i = 0; i < tailn; i++)
         {
-            tails.Add(Instantiate(tail) as GameObject);
+            tails.Add(Instantiate(tail));
             tails[i].transform.localScale = new Vector2(taild, taild);
             tails[i].transform.position = tailx[0, i];
             tailc0[i] = tails[i].GetComponent<Renderer>().material.color;
@@ -222,7 +222,7 @@ public class Controller : MonoBehaviour
         {
             camera_pos[i] = headx[i, headn - 1];
         }
-        origin = Instantiate(orig) as GameObject;
+        origin = Instantiate(orig);
         origin.transform.localScale = new Vector2(headd, headd);
         origin.transform.position = new Vector3(camera_pos[0].x, camera_pos[0].y,0);
         SetCamera();

@@ -12,9 +12,9 @@ namespace UnityEngine
         public string name;
 
         /// <summary>A copy of a GameObject and its components, added to the scene.</summary>
-        public static Object Instantiate(Object original)
+        public static T Instantiate<T>(T original) where T : Object
         {
-            GameObject source = (GameObject)original;
+            GameObject source = original as GameObject;
             GameObject copy = new GameObject(source.name + "(Clone)");
             copy.components.Clear();
             foreach (Component component in source.components)
@@ -23,7 +23,7 @@ namespace UnityEngine
                 clone.gameObject = copy;
                 copy.components.Add(clone);
             }
-            return copy;
+            return copy as T;
         }
 
         /// <summary>A destroyed GameObject leaves the scene and its frame loop.</summary>
