@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 
 /// <summary>Jobs that ask for a file, run through build/Player with typed input.</summary>
@@ -23,11 +24,13 @@ public class PlayerTests
         {
             process.StandardInput.Write(string.Join("\n", lines) + "\n");
             process.StandardInput.Close();
+            // Both streams are read while the Player runs, so a full pipe cannot stall it.
+            Task<string> output = process.StandardOutput.ReadToEndAsync();
+            Task<string> errors = process.StandardError.ReadToEndAsync();
             Assert.True(process.WaitForExit(60000));
-            string output = process.StandardOutput.ReadToEnd();
-            Assert.Equal("", process.StandardError.ReadToEnd());
+            Assert.Equal("", errors.Result);
             Assert.Equal(0, process.ExitCode);
-            return output;
+            return output.Result;
         }
     }
 
